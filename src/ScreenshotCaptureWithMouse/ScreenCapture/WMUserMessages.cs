@@ -1,0 +1,6 @@
+namespace ScreenshotCaptureWithMouse.ScreenCapture
+{
+    class WMUserMessages
+    {
+    }
+}

@@ -74,9 +74,9 @@ namespace Presenter
                 Application.SetCompatibleTextRenderingDefault(false);
                 if (args.Length != 0)
                 {
-                    // If a window titled STPresenter already exists, this run only acts on that
-                    // copy and does not start a new session.
-                    IntPtr ptr = ST.PInvoke.USER32.FindWindow(null, "STPresenter");
+                    // If a window titled DalriNor, the sharing frame's title, already exists, this
+                    // run only acts on that copy and does not start a new session.
+                    IntPtr ptr = ST.PInvoke.USER32.FindWindow(null, "DalriNor");
                     if (ptr != IntPtr.Zero)
                     {
                         // 0x112 with 0xF060 is WM_SYSCOMMAND with SC_CLOSE. It asks the running

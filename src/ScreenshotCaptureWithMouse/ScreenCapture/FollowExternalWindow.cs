@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Interop;
-using CalleLioPresenter.UI;
 using System.Drawing;
 using ST.PInvoke;
 

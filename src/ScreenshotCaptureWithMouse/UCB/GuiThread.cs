@@ -16,6 +16,7 @@ namespace ScreenshotCaptureWithMouse.UCB
 		public GuiThread(Form form)
 		{
 			_form = form;
+			_form.FormClosing += delegate { FormClosing(); };
 		}
 
 		public Rectangle GetMainWindowRect()

@@ -48,7 +48,7 @@ namespace ScreenshotCaptureWithMouse
 				{
 					try
 					{
-						string[] dateParts = file.Replace(directory + "\\", "").Replace("Presenter_", "").Replace(".log", "").Split('_');
+						string[] dateParts = Path.GetFileName(file).Replace("Presenter_", "").Replace(".log", "").Split('_');
 						if (dateParts.Length > 1)
 							continue; // Presenter_yyMMdd_1.log i.e. continued log file like Presenter_210205_1.log
 						if (DateTime.ParseExact(dateParts[0], "yyMMdd", System.Globalization.CultureInfo.InvariantCulture) < todayMinus7)

@@ -1,0 +1,137 @@
+using System;
+using System.Net;
+using System.Threading;
+using System.Windows.Forms;
+using CalleLioPresenter.UCB;
+using NetworkInterface;
+using ScreenshotCaptureWithMouse.Properties;
+using ScreenshotCaptureWithMouse.UCB;
+using ST.UCB;
+using Xunit;
+
+namespace Presenter.Tests
+{
+    public class ServerAnswerTests
+    {
+        static void AssertMessage(string response, string code, string message)
+        {
+            UCBFrameResponse frameResponse = new UCBFrameResponse(response);
+            Assert.True(frameResponse.IsError);
+            Assert.Equal(code, frameResponse.exception.code);
+            Assert.Equal(message + ", " + LocalizableStrings.ClosePresenter, frameResponse.exception.Message);
+        }
+
+        [Fact]
+        public void ErrorAnswersBecomeMessages()
+        {
+            Assert.False(new UCBFrameResponse("OK").IsError);
+            Assert.False(new UCBFrameResponse("").IsError);
+            AssertMessage("ERROR&code=300", "300", LocalizableStrings.UCBErrorMessage300);
+            AssertMessage("ERROR&code=800", "800", LocalizableStrings.UCBErrorMessage800);
+            AssertMessage("ERROR&code=800&event_type=EndMeeting", "800", LocalizableStrings.ConferenceEndedMessage);
+            AssertMessage("ERROR&code=800&event_type=EndScreenSharing", "800", LocalizableStrings.UCBErrorMessage800);
+            AssertMessage("ERROR&code=800&event_type=EndScreenSharing&from_name=bob", "800",
+                LocalizableStrings.PresenterStoppedSharing + "\nbob " + LocalizableStrings.StartSharing);
+            AssertMessage("ERROR&code=123", "123", "123");
+        }
+
+        [Fact]
+        public void FailedCallsGiveTheServersMessage()
+        {
+            using (Server server = new Server())
+            {
+                server.Join("busy", "bob");
+                new HTTPRequestManager().StartScreenSharing();
+                server.Join("busy", "ann");
+                WebException busy = Assert.Throws<WebException>(() => new HTTPRequestManager().PauseScreenSharing());
+                Assert.Equal("Not sharing", HTTPRequestManager.HandleWebException(busy));
+            }
+            using (FakeServer fake = new FakeServer(path => Tuple.Create(500, "ERROR&code=200")))
+            {
+                UCBCommands.serverURL = fake.Url;
+                WebException refused = Assert.Throws<WebException>(() => new HTTPRequestManager().StopScreenSharing());
+                Assert.Equal(LocalizableStrings.UCBErrorMessage200 + ", " + LocalizableStrings.ClosePresenter, HTTPRequestManager.HandleWebException(refused));
+            }
+            UCBCommands.serverURL = "http://127.0.0.1:" + Server.FreePort();
+            WebException unreachable = Assert.Throws<WebException>(() => new HTTPRequestManager().StopScreenSharing());
+            Assert.Equal(unreachable.Message, HTTPRequestManager.HandleWebException(unreachable));
+        }
+
+        [Fact]
+        public void TimedOutUploadMarksTheLastPacketFailed()
+        {
+            int timeout = HTTPRequestManager.UploadTimeout;
+            HTTPRequestManager.UploadTimeout = 1000;
+            try
+            {
+                using (FakeServer slow = new FakeServer(path => Tuple.Create(200, "OK"), 3000))
+                    Assert.Equal("", HTTPRequestManager.HttpPOSTRawBytes(slow.Url + "/screensharing/frame", new byte[] { 1 }));
+                Assert.True(UCBPacketHeader.lastPacketFailed);
+                using (FakeServer quick = new FakeServer(path => Tuple.Create(200, "OK")))
+                    Assert.Equal("OK", HTTPRequestManager.HttpPOSTRawBytes(quick.Url + "/screensharing/frame", new byte[] { 1 }));
+                Assert.False(UCBPacketHeader.lastPacketFailed);
+            }
+            finally
+            {
+                HTTPRequestManager.UploadTimeout = timeout;
+            }
+        }
+
+        /// <summary>
+        /// Shares the desktop through FrameThread, with a plain form standing for the frame.
+        /// </summary>
+        static Thread Share(out string closeMessage)
+        {
+            string message = null;
+            Form form;
+            Thread thread = Wait.RunForm(() => new Form(), out form);
+            FrameThread.LaunchSharing(new GuiThread(form)
+            {
+                FormClose = text => { message = text; form.Close(); },
+                FrameSendStatusChange = fail => { }
+            });
+            FrameThread.StartSharing();
+            Assert.True(thread.Join(30000));
+            FrameThread.isCapturing = false;
+            closeMessage = message;
+            return thread;
+        }
+
+        [Theory]
+        [InlineData("ERROR&code=400", true, false)]
+        [InlineData("ERROR&code=700", true, true)]
+        [InlineData("ERROR&code=800&event_type=EndMeeting", false, true)]
+        public void FrameErrorsStopTheShareOrEndThePresenter(string answer, bool stops, bool showsMessage)
+        {
+            using (FakeServer fake = new FakeServer(path => Tuple.Create(200, path.EndsWith("/frame") ? answer : "OK")))
+            {
+                UCBCommands.HandleLanchString("server=" + Uri.EscapeDataString(fake.Url) + "&userid=ann&conferenceid=1&sharingtype=desktop");
+                string message;
+                Share(out message);
+                Assert.Equal(stops, fake.Asked.ToString().Contains("/screensharing/stop"));
+                Assert.Equal(showsMessage ? new UCBFrameResponse(answer).exception.Message : null, message);
+            }
+        }
+
+        [Fact]
+        public void ShareTakenOverEndsWithTheMessageNamingTheOther()
+        {
+            using (Server server = new Server())
+            {
+                server.Join("takeover");
+                string bob = "http://127.0.0.1:" + server.Port + "/screensharing/{0}?userid=bob&conferenceid=takeover";
+                new Thread(() =>
+                {
+                    Wait.For(() => Server.Printed("takeover").Contains("(key frame "));
+                    Assert.Throws<WebException>(() => HTTPRequestManager.HttpRequest("POST", string.Format(bob, "start")));
+                    HTTPRequestManager.HttpRequest("POST", string.Format(bob, "stop"));
+                    HTTPRequestManager.HttpRequest("POST", string.Format(bob, "start"));
+                }).Start();
+                string message;
+                Share(out message);
+                Assert.Equal(new UCBFrameResponse("ERROR&code=800&event_type=EndScreenSharing&from_name=bob").exception.Message, message);
+                Assert.DoesNotContain("(ended the share of bob)", Server.Printed("takeover"));
+            }
+        }
+    }
+}

@@ -7,4 +7,4 @@ bash stubs/win32/build.sh src/bin/Debug/net48 tests/Presenter.Tests/bin/Debug/ne
 mkdir -p /tmp/presenter-tests
 LANG=en_US.UTF-8 LocalAppData=/tmp/presenter-tests MONO_IOMAP=all PATH="$PWD/stubs/msiexec:$PATH" \
   xvfb-run -a -s "-screen 0 1280x800x24" mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
-  tests/Presenter.Tests/bin/Debug/net48/Presenter.Tests.dll -noshadow "$@"
+  tests/Presenter.Tests/bin/Debug/net48/Presenter.Tests.dll -noshadow -appdomains denied "$@"

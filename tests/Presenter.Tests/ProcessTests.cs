@@ -11,7 +11,7 @@ namespace Presenter.Tests
     /// </summary>
     public class ProcessTests
     {
-        static readonly string Exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Presenter.exe");
+        static readonly string Exe = Path.Combine(Path.GetDirectoryName(typeof(ProcessTests).Assembly.Location), "Presenter.exe");
 
         static Process Start(string arguments, StringBuilder output, string localAppData = null)
         {
@@ -28,10 +28,14 @@ namespace Presenter.Tests
             return process;
         }
 
-        static void Xdotool(string arguments)
+        static string Xdotool(string arguments)
         {
-            using (Process process = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false }))
+            using (Process process = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
+                return output;
+            }
         }
 
         [Fact]
@@ -76,8 +80,9 @@ namespace Presenter.Tests
                 try
                 {
                     Wait.For(() => Server.Printed("upgrade" + keys.Length + minVersion).Contains("/presenter/version"), 60);
-                    System.Threading.Thread.Sleep(3000);
-                    Xdotool("search --sync --name \"^Presenter update$\" windowfocus --sync key --delay 200 " + keys);
+                    string dialog = Xdotool("search --sync --name \"^Presenter update$\"").Split('\n')[0];
+                    Xdotool("windowfocus --sync " + dialog);
+                    Xdotool("key --delay 100 " + keys);
                     Assert.Equal(ends, presenter.WaitForExit(20000));
                     if (installs)
                         Wait.For(() => output.ToString().Contains("msiexec stand-in: install "));

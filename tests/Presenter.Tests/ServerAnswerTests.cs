@@ -78,9 +78,10 @@ namespace Presenter.Tests
         }
 
         /// <summary>
-        /// Shares the desktop through FrameThread, with a plain form standing for the frame.
+        /// Shares the desktop through FrameThread, with a plain form standing for the frame, until
+        /// the frame is told to close with a message or the share has ended; gives that message.
         /// </summary>
-        static Thread Share(out string closeMessage)
+        static string Share(Func<bool> ended)
         {
             string message = null;
             Form form;
@@ -91,10 +92,13 @@ namespace Presenter.Tests
                 FrameSendStatusChange = fail => { }
             });
             FrameThread.StartSharing();
+            Wait.For(() => message != null || ended());
+            Thread.Sleep(1000);
+            if (thread.IsAlive)
+                form.Invoke(new MethodInvoker(form.Close));
             Assert.True(thread.Join(30000));
             FrameThread.isCapturing = false;
-            closeMessage = message;
-            return thread;
+            return message;
         }
 
         [Theory]
@@ -106,8 +110,7 @@ namespace Presenter.Tests
             using (FakeServer fake = new FakeServer(path => Tuple.Create(200, path.EndsWith("/frame") ? answer : "OK")))
             {
                 UCBCommands.HandleLanchString("server=" + Uri.EscapeDataString(fake.Url) + "&userid=ann&conferenceid=1&sharingtype=desktop");
-                string message;
-                Share(out message);
+                string message = Share(() => fake.Asked.ToString().Contains("/screensharing/stop"));
                 Assert.Equal(stops, fake.Asked.ToString().Contains("/screensharing/stop"));
                 Assert.Equal(showsMessage ? new UCBFrameResponse(answer).exception.Message : null, message);
             }
@@ -127,8 +130,7 @@ namespace Presenter.Tests
                     HTTPRequestManager.HttpRequest("POST", string.Format(bob, "stop"));
                     HTTPRequestManager.HttpRequest("POST", string.Format(bob, "start"));
                 }).Start();
-                string message;
-                Share(out message);
+                string message = Share(() => false);
                 Assert.Equal(new UCBFrameResponse("ERROR&code=800&event_type=EndScreenSharing&from_name=bob").exception.Message, message);
                 Assert.DoesNotContain("(ended the share of bob)", Server.Printed("takeover"));
             }

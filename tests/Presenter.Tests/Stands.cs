@@ -19,14 +19,14 @@ namespace Presenter.Tests
     /// </summary>
     public sealed class Server : IDisposable
     {
-        static readonly StringWriter printed = new StringWriter();
+        static readonly Tee printed = new Tee(Console.Out);
         public readonly int Port = FreePort();
         public readonly string Frames = Path.Combine(Path.GetTempPath(), "presenter-frames-" + Guid.NewGuid().ToString("N"));
         readonly UcbServer server;
 
         static Server()
         {
-            Console.SetOut(TextWriter.Synchronized(printed));
+            Console.SetOut(printed);
         }
 
         public Server(string version = "1.0.0.0", string minVersion = "1.0.0.0")
@@ -64,7 +64,10 @@ namespace Presenter.Tests
         public static string Printed(string conference)
         {
             StringBuilder lines = new StringBuilder();
-            foreach (string line in printed.ToString().Split('\n'))
+            string text;
+            lock (printed)
+                text = printed.ToString();
+            foreach (string line in text.Split('\n'))
                 if (line.Contains(" conf=" + conference + " "))
                     lines.AppendLine(line);
             return lines.ToString();
@@ -73,6 +76,34 @@ namespace Presenter.Tests
         public void Dispose()
         {
             server.Stop();
+        }
+
+        /// <summary>
+        /// Keeps what is printed and passes it on.
+        /// </summary>
+        sealed class Tee : StringWriter
+        {
+            readonly TextWriter original;
+
+            public Tee(TextWriter original)
+            {
+                this.original = original;
+            }
+
+            public override void Write(char value)
+            {
+                lock (this) { base.Write(value); original.Write(value); }
+            }
+
+            public override void Write(char[] buffer, int index, int count)
+            {
+                lock (this) { base.Write(buffer, index, count); original.Write(buffer, index, count); }
+            }
+
+            public override void Write(string value)
+            {
+                lock (this) { base.Write(value); original.Write(value); }
+            }
         }
     }
 

@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using CalleLioPresenter.Snap;
+using MinimizeCapture;
+using ScreenshotCaptureWithMouse;
+using ScreenshotCaptureWithMouse.Forms;
+using ScreenshotCaptureWithMouse.Properties;
+using ST.PInvoke;
+using Xunit;
+
+namespace Presenter.Tests
+{
+    public class WindowTests
+    {
+        /// <summary>
+        /// Another program's window, with a title, where the geometry puts it.
+        /// </summary>
+        static Process Open(string title, string geometry, out IntPtr hWnd)
+        {
+            Process process = Process.Start(new ProcessStartInfo("xlogo", "-title " + title + " -geometry " + geometry) { UseShellExecute = false });
+            IntPtr found = IntPtr.Zero;
+            Wait.For(() => (found = USER32.FindWindow(null, title)) != IntPtr.Zero && USER32.IsWindowVisible(found));
+            hWnd = found;
+            return process;
+        }
+
+        static void Xdotool(string arguments)
+        {
+            using (Process process = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false }))
+                process.WaitForExit();
+        }
+
+        [Fact]
+        public void WindowListAndCoveredParts()
+        {
+            IntPtr lower, upper;
+            using (Process first = Open("Lower", "300x200+100+100", out lower))
+            using (Process second = Open("Upper", "200x150+300+200", out upper))
+            {
+                try
+                {
+                    List<WindowSnap> windows = WindowSnap.GetAllWindows(false, true);
+                    WindowSnap snap = windows.Single(w => w.Text == "Lower");
+                    Assert.Equal(lower, snap.Handle);
+                    Assert.Equal(USER32.GetWindowRectangle(lower), snap.imageRect);
+                    Assert.Equal(snap.imageRect.Size, snap.image.Size);
+                    Assert.Contains(windows, w => w.Text == "Upper");
+
+                    Rectangle bounds = USER32.GetWindowRectangle(lower);
+                    Rectangle covered = Rectangle.Intersect(bounds, USER32.GetWindowRectangle(upper));
+                    covered.Offset(-bounds.X, -bounds.Y);
+                    Assert.Equal(new[] { covered }, EnumMainWindows.GetZOrderRects(lower, bounds));
+                    Assert.Empty(EnumMainWindows.GetZOrderRects(upper, USER32.GetWindowRectangle(upper)));
+                }
+                finally
+                {
+                    first.Kill();
+                    second.Kill();
+                }
+            }
+        }
+
+        [Fact]
+        public void PickedWindowIsSharedFollowedPausedAndEndsWhenClosed()
+        {
+            IntPtr hWnd;
+            using (Server server = new Server())
+            using (Process shared = Open("Shared", "400x300+200+150", out hWnd))
+            {
+                server.Join("window", "ann", "window");
+                SelectApplication picker = null;
+                sswithMouseForm frame = null;
+                Thread thread = new Thread(() =>
+                {
+                    picker = new SelectApplication();
+                    if (picker.ShowDialog() == DialogResult.OK)
+                        Application.Run(frame = new sswithMouseForm("Weekly sync", picker.SelectedApp));
+                });
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
+                Wait.For(() => picker != null && picker.Visible);
+                ListView list = Wait.Field<ListView>(picker, "runningApplistView");
+                picker.Invoke(new MethodInvoker(() => list.Items.Cast<ListViewItem>().Single(item => item.Text == "Shared").Selected = true));
+
+                Wait.For(() => Server.Printed("window").Contains("(key frame "));
+                Assert.Equal(USER32.GetWindowRectangle(hWnd).Location, (Point)frame.Invoke(new Func<Point>(() => frame.Location)));
+                Xdotool("windowmove " + hWnd + " 250 180");
+                Wait.For(() => (Point)frame.Invoke(new Func<Point>(() => frame.Location)) == USER32.GetWindowRectangle(hWnd).Location);
+
+                Xdotool("windowunmap " + hWnd);
+                Wait.For(() => Server.Printed("window").Contains("(paused)"));
+                Xdotool("windowmap " + hWnd);
+                Wait.For(() => Server.Printed("window").Contains("(resumed)"));
+
+                shared.Kill();
+                Wait.For(() => Server.Printed("window").Contains("(ended the share of ann)"));
+                Wait.For(() => Wait.LogText().Contains("ERROR: Capture Application Closed"));
+                Form box = null;
+                Wait.For(() => (box = (Form)frame.Invoke(new Func<Form>(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")))) != null);
+                Assert.Equal(LocalizableStrings.CloseMessage, Wait.Field<string>(box, "msgbox_text"));
+                box.Invoke(new MethodInvoker(box.Close));
+                Assert.True(thread.Join(30000));
+            }
+        }
+    }
+}

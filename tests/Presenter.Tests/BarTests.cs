@@ -29,6 +29,7 @@ namespace Presenter.Tests
             {
                 server.Join("bar");
                 HTTPRequestManager.HttpRequest("POST", "http://127.0.0.1:" + server.Port + "/screensharing/start?userid=bob&conferenceid=bar");
+                int logLength = Wait.LogText().Length;
                 Form form;
                 Thread thread = Wait.RunForm(() => new sswithMouseForm("Weekly sync"), out form);
                 Wait.For(() => Server.Printed("bar").Contains("(key frame "));
@@ -45,6 +46,7 @@ namespace Presenter.Tests
                 Assert.True(thread.Join(30000));
                 Assert.Contains("POST /screensharing/stop user=ann conf=bar -> 200 OK (ended the share of ann)", Server.Printed("bar"));
                 Assert.False(FrameThread.isCapturing);
+                Wait.CaptureEnded(logLength);
             }
         }
 
@@ -73,7 +75,6 @@ namespace Presenter.Tests
                 Assert.True(thread.Join(30000));
                 Wait.For(() => Server.Printed("keys").Contains("(ended the share of ann)"));
                 Wait.For(() => Wait.LogText().Contains("Main Window Not Visible"));
-                FrameThread.isCapturing = false;
             }
         }
     }

@@ -20,8 +20,7 @@ namespace Presenter.Tests
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
             };
-            if (localAppData != null)
-                info.EnvironmentVariables["LocalAppData"] = localAppData;
+            info.EnvironmentVariables["LocalAppData"] = localAppData ?? Path.Combine(Path.GetTempPath(), "presenter-process-tests");
             Process process = Process.Start(info);
             process.OutputDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); };
             process.BeginOutputReadLine();

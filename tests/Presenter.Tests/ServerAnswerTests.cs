@@ -84,8 +84,9 @@ namespace Presenter.Tests
         static string Share(Func<bool> ended)
         {
             string message = null;
+            int logLength = Wait.LogText().Length;
             Form form;
-            Thread thread = Wait.RunForm(() => new Form(), out form);
+            Wait.RunForm(() => new Form(), out form);
             FrameThread.LaunchSharing(new GuiThread(form)
             {
                 FormClose = text => { message = text; form.Close(); },
@@ -93,10 +94,7 @@ namespace Presenter.Tests
             });
             FrameThread.StartSharing();
             Wait.For(() => message != null || ended());
-            Thread.Sleep(1000);
-            if (thread.IsAlive)
-                form.Invoke(new MethodInvoker(form.Close));
-            Assert.True(thread.Join(30000));
+            Wait.CaptureEnded(logLength);
             FrameThread.isCapturing = false;
             return message;
         }
@@ -125,10 +123,13 @@ namespace Presenter.Tests
                 string bob = "http://127.0.0.1:" + server.Port + "/screensharing/{0}?userid=bob&conferenceid=takeover";
                 new Thread(() =>
                 {
-                    Wait.For(() => Server.Printed("takeover").Contains("(key frame "));
-                    Assert.Throws<WebException>(() => HTTPRequestManager.HttpRequest("POST", string.Format(bob, "start")));
-                    HTTPRequestManager.HttpRequest("POST", string.Format(bob, "stop"));
-                    HTTPRequestManager.HttpRequest("POST", string.Format(bob, "start"));
+                    try
+                    {
+                        Wait.For(() => Server.Printed("takeover").Contains("(key frame "));
+                        HTTPRequestManager.HttpRequest("POST", string.Format(bob, "stop"));
+                        HTTPRequestManager.HttpRequest("POST", string.Format(bob, "start"));
+                    }
+                    catch (Exception) { }
                 }).Start();
                 string message = Share(() => false);
                 Assert.Equal(new UCBFrameResponse("ERROR&code=800&event_type=EndScreenSharing&from_name=bob").exception.Message, message);

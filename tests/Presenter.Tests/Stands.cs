@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using CalleLioPresenter.UCB;
@@ -149,6 +151,16 @@ namespace Presenter.Tests
 
     static class Wait
     {
+        /// <summary>
+        /// Exceptions that reached a form's message loop, which Program reports to the user.
+        /// </summary>
+        public static readonly List<Exception> FormErrors = new List<Exception>();
+
+        static Wait()
+        {
+            Application.ThreadException += (sender, e) => { lock (FormErrors) FormErrors.Add(e.Exception); };
+        }
+
         public static void For(Func<bool> condition, int seconds = 20)
         {
             Stopwatch watch = Stopwatch.StartNew();
@@ -171,6 +183,7 @@ namespace Presenter.Tests
                 Application.Run(created);
             });
             thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
             thread.Start();
             For(() => created != null && created.IsHandleCreated && created.Visible);
             form = created;
@@ -203,10 +216,24 @@ namespace Presenter.Tests
         }
 
         /// <summary>
+        /// Waits until every capture loop that FrameThread started since the log had the given
+        /// length has finished, past its last call to the server.
+        /// </summary>
+        public static void CaptureEnded(int logLength)
+        {
+            For(() =>
+            {
+                string log = LogText().Substring(logLength);
+                return Regex.Matches(log, "CaptureRectWithCursor started").Count <= Regex.Matches(log, "CaptureRectWithCursor Finished").Count;
+            });
+        }
+
+        /// <summary>
         /// Today's log that Log.cs writes.
         /// </summary>
         public static string LogText()
         {
+            ScreenshotCaptureWithMouse.Log.WriteLine("test reads the log");
             string path = Directory.GetFiles(Environment.GetEnvironmentVariable("LocalAppData"),
                 "Presenter_" + DateTime.Now.ToString("yyMMdd") + ".log", SearchOption.AllDirectories)[0];
             using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))

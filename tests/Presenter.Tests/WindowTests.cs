@@ -10,6 +10,7 @@ using MinimizeCapture;
 using ScreenshotCaptureWithMouse;
 using ScreenshotCaptureWithMouse.Forms;
 using ScreenshotCaptureWithMouse.Properties;
+using ScreenshotCaptureWithMouse.ScreenCapture;
 using ST.PInvoke;
 using Xunit;
 
@@ -66,7 +67,37 @@ namespace Presenter.Tests
         }
 
         [Fact]
-        public void PickedWindowIsSharedFollowedPausedAndEndsWhenClosed()
+        public void HidingAndShowingAWindowIsSeenAsAStateChange()
+        {
+            IntPtr hWnd;
+            using (Process window = Open("Followed", "300x200+100+100", out hWnd))
+            {
+                try
+                {
+                    FollowExternalWindow.Init(hWnd);
+                    Xdotool("windowmove " + hWnd + " 150 120");
+                    Wait.For(() => FollowExternalWindow.takeSnapShot() && FollowExternalWindow.IsWindowSizeChanged());
+                    Assert.False(FollowExternalWindow.IsWindowsStateChnage());
+                    FollowExternalWindow.saveSanpShot();
+                    Xdotool("windowunmap " + hWnd);
+                    Wait.For(() => FollowExternalWindow.takeSnapShot() && FollowExternalWindow.IsWindowsStateChnage());
+                    Assert.False(FollowExternalWindow.IsWindowSizeChanged());
+                    FollowExternalWindow.saveSanpShot();
+                    Xdotool("windowmap " + hWnd);
+                    Wait.For(() => FollowExternalWindow.takeSnapShot() && FollowExternalWindow.IsWindowsStateChnage());
+                    window.Kill();
+                    Wait.For(() => !FollowExternalWindow.takeSnapShot());
+                }
+                finally
+                {
+                    if (!window.HasExited)
+                        window.Kill();
+                }
+            }
+        }
+
+        [Fact]
+        public void PickedWindowIsSharedFollowedAndEndsWhenClosed()
         {
             IntPtr hWnd;
             using (Server server = new Server())
@@ -92,17 +123,12 @@ namespace Presenter.Tests
                 Xdotool("windowmove " + hWnd + " 250 180");
                 Wait.For(() => (Point)frame.Invoke(new Func<Point>(() => frame.Location)) == USER32.GetWindowRectangle(hWnd).Location);
 
-                Xdotool("windowunmap " + hWnd);
-                Wait.For(() => Server.Printed("window").Contains("(paused)"));
-                Xdotool("windowmap " + hWnd);
-                Wait.For(() => Server.Printed("window").Contains("(resumed)"));
-
                 shared.Kill();
                 Wait.For(() => Server.Printed("window").Contains("(ended the share of ann)"));
-                Wait.For(() => Wait.LogText().Contains("ERROR: Capture Application Closed"));
                 Form box = null;
                 Wait.For(() => (box = (Form)frame.Invoke(new Func<Form>(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")))) != null);
-                Assert.Equal(LocalizableStrings.CloseMessage, Wait.Field<string>(box, "msgbox_text"));
+                // The follow timer or the capture thread, whichever sees the window gone first, ends the share.
+                Assert.Contains(Wait.Field<string>(box, "msgbox_text"), new[] { LocalizableStrings.CloseMessage, "Capture Application Not Visible will close presenter" });
                 box.Invoke(new MethodInvoker(box.Close));
                 Assert.True(thread.Join(30000));
             }

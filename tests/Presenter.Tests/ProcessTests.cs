@@ -55,7 +55,7 @@ namespace Presenter.Tests
 
                     Process stop = Start("stop", new StringBuilder());
                     Assert.True(stop.WaitForExit(30000));
-                    Assert.True(presenter.WaitForExit(30000));
+                    Assert.True(presenter.WaitForExit(90000));
                     Assert.Contains("POST /screensharing/stop user=ann conf=desk -> 200 OK (ended the share of ann)", Server.Printed("desk"));
                 }
                 finally

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using CalleLioPresenter.Snap;
@@ -122,6 +123,23 @@ namespace Presenter.Tests
                 Assert.Equal(USER32.GetWindowRectangle(hWnd).Location, (Point)frame.Invoke(new Func<Point>(() => frame.Location)));
                 Xdotool("windowmove " + hWnd + " 250 180");
                 Wait.For(() => (Point)frame.Invoke(new Func<Point>(() => frame.Location)) == USER32.GetWindowRectangle(hWnd).Location);
+
+                IntPtr hCover;
+                using (Process cover = Open("Cover", "120x80+300+220", out hCover))
+                {
+                    Rectangle bounds = USER32.GetWindowRectangle(hWnd);
+                    bounds.Inflate(-3, -3);
+                    Rectangle covered = Rectangle.Intersect(bounds, USER32.GetWindowRectangle(hCover));
+                    int frames = Regex.Matches(Server.Printed("window"), "/frame ").Count;
+                    Wait.For(() => Regex.Matches(Server.Printed("window"), "/frame ").Count >= frames + 2);
+                    string png = Regex.Matches(Server.Printed("window"), @"-> (\S+\.png)").Cast<Match>().Last().Groups[1].Value;
+                    using (Bitmap sent = new Bitmap(png))
+                    {
+                        Assert.Equal(Color.DarkGray.ToArgb(), sent.GetPixel(covered.X - bounds.X + covered.Width / 2, covered.Y - bounds.Y + covered.Height / 2).ToArgb());
+                        Assert.NotEqual(Color.DarkGray.ToArgb(), sent.GetPixel(2, 2).ToArgb());
+                    }
+                    cover.Kill();
+                }
 
                 shared.Kill();
                 Wait.For(() => Server.Printed("window").Contains("(ended the share of ann)"));

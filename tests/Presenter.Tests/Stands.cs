@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -152,13 +151,12 @@ namespace Presenter.Tests
     static class Wait
     {
         /// <summary>
-        /// Exceptions that reached a form's message loop, which Program reports to the user.
+        /// Reports an exception that reaches a form's message loop, as Program does, in place of
+        /// Mono ending the test process.
         /// </summary>
-        public static readonly List<Exception> FormErrors = new List<Exception>();
-
         static Wait()
         {
-            Application.ThreadException += (sender, e) => { lock (FormErrors) FormErrors.Add(e.Exception); };
+            Application.ThreadException += (sender, e) => Console.Error.WriteLine(e.Exception);
         }
 
         public static void For(Func<bool> condition, int seconds = 20)

@@ -1,5 +1,7 @@
 using System;
+using System.Drawing;
 using System.Net;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using CalleLioPresenter.UCB;
@@ -97,6 +99,41 @@ namespace Presenter.Tests
             Wait.CaptureEnded(logLength);
             FrameThread.isCapturing = false;
             return message;
+        }
+
+        [Fact]
+        public void RectShareSendsTheInsideOfTheFrame()
+        {
+            using (Server server = new Server())
+            {
+                server.Join("rect", "ann", "rect");
+                Cursor.Position = Point.Empty; // the pointer outside the shared part
+                int logLength = Wait.LogText().Length;
+                Form form;
+                // The part of the form that a rect share sends: GetMainWindowRect's inside (8 px in, 36 px less at
+                // the top), moved as StartRectCapturing does for rect; the margin around it is another colour.
+                Wait.RunForm(() =>
+                {
+                    Form created = new Form { FormBorderStyle = FormBorderStyle.None, StartPosition = FormStartPosition.Manual,
+                        Bounds = new Rectangle(300, 200, 640, 400), BackColor = Color.Maroon, Padding = new Padding(20, 22, 20, 20) };
+                    created.Controls.Add(new Panel { Dock = DockStyle.Fill, BackColor = Color.Teal });
+                    return created;
+                }, out form);
+                form.Invoke(new MethodInvoker(form.Refresh));
+                FrameThread.LaunchSharing(new GuiThread(form));
+                FrameThread.StartSharing();
+                Wait.For(() => Server.Printed("rect").Contains("(key frame "));
+                FrameThread.StopSharing();
+                Wait.CaptureEnded(logLength);
+                form.Invoke(new MethodInvoker(form.Close));
+
+                Match frame = Regex.Match(Server.Printed("rect"), @"key frame 600x358 -> (\S+\.png)");
+                Assert.True(frame.Success, Server.Printed("rect"));
+                using (Bitmap sent = new Bitmap(frame.Groups[1].Value))
+                    for (int y = 0; y < sent.Height; y++)
+                        for (int x = 0; x < sent.Width; x++)
+                            Assert.Equal(Color.Teal.ToArgb(), sent.GetPixel(x, y).ToArgb());
+            }
         }
 
         [Theory]

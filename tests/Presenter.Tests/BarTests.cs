@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Net;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using NetworkInterface;
@@ -56,6 +57,7 @@ namespace Presenter.Tests
             using (Server server = new Server())
             {
                 server.Join("keys");
+                int logLength = Wait.LogText().Length;
                 Form form;
                 Thread thread = Wait.RunForm(() => new sswithMouseForm("Weekly sync"), out form);
                 Wait.For(() => Server.Printed("keys").Contains("(key frame "));
@@ -73,8 +75,11 @@ namespace Presenter.Tests
                 Wait.For(() => Server.Printed("keys").Contains("(resumed)"));
                 Key(form, Keys.E);
                 Assert.True(thread.Join(30000));
-                Wait.For(() => Server.Printed("keys").Contains("(ended the share of ann)"));
-                Wait.For(() => Wait.LogText().Contains("Main Window Not Visible"));
+                Wait.CaptureEnded(logLength);
+                // Each capture loop that found the frame gone stops the share.
+                Wait.For(() => Regex.Matches(Server.Printed("keys"), "/screensharing/stop ").Count ==
+                    Regex.Matches(Wait.LogText().Substring(logLength), "Main Window Not Visible").Count);
+                Assert.Contains("(ended the share of ann)", Server.Printed("keys"));
             }
         }
     }

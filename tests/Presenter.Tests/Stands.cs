@@ -215,14 +215,15 @@ namespace Presenter.Tests
 
         /// <summary>
         /// Waits until every capture loop that FrameThread started since the log had the given
-        /// length has finished, past its last call to the server.
+        /// length has finished, past its last call to the server, or has found the frame gone.
         /// </summary>
         public static void CaptureEnded(int logLength)
         {
             For(() =>
             {
                 string log = LogText().Substring(logLength);
-                return Regex.Matches(log, "CaptureRectWithCursor started").Count <= Regex.Matches(log, "CaptureRectWithCursor Finished").Count;
+                return Regex.Matches(log, "CaptureRectWithCursor started").Count <=
+                    Regex.Matches(log, "CaptureRectWithCursor Finished").Count + Regex.Matches(log, "Main Window Not Visible").Count;
             });
         }
 

@@ -105,6 +105,7 @@ namespace Presenter.Tests
             using (Process shared = Open("Shared", "400x300+200+150", out hWnd))
             {
                 server.Join("window", "ann", "window");
+                int logLength = Wait.LogText().Length;
                 SelectApplication picker = null;
                 sswithMouseForm frame = null;
                 Thread thread = new Thread(() =>
@@ -117,7 +118,10 @@ namespace Presenter.Tests
                 thread.Start();
                 Wait.For(() => picker != null && picker.Visible);
                 ListView list = Wait.Field<ListView>(picker, "runningApplistView");
-                picker.Invoke(new MethodInvoker(() => list.Items.Cast<ListViewItem>().Single(item => item.Text == "Shared").Selected = true));
+                ListViewItem item = null;
+                // Mono shows the dialog before its Load fills the list.
+                Wait.For(() => (item = (ListViewItem)picker.Invoke(new Func<ListViewItem>(() => list.Items.Cast<ListViewItem>().SingleOrDefault(i => i.Text == "Shared")))) != null);
+                picker.Invoke(new MethodInvoker(() => item.Selected = true));
 
                 Wait.For(() => Server.Printed("window").Contains("(key frame "));
                 Assert.Equal(USER32.GetWindowRectangle(hWnd).Location, (Point)frame.Invoke(new Func<Point>(() => frame.Location)));
@@ -149,6 +153,8 @@ namespace Presenter.Tests
                 Assert.Contains(Wait.Field<string>(box, "msgbox_text"), new[] { LocalizableStrings.CloseMessage, "Capture Application Not Visible will close presenter" });
                 box.Invoke(new MethodInvoker(box.Close));
                 Assert.True(thread.Join(30000));
+                // The window's capture loop logs this as it ends; a later share must not meet it still running.
+                Wait.For(() => Wait.LogText().Substring(logLength).Contains("CaptureRectWithCursor Finished"));
             }
         }
     }

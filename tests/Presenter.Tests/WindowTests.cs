@@ -87,6 +87,7 @@ namespace Presenter.Tests
                     Xdotool("windowmap " + hWnd);
                     Wait.For(() => FollowExternalWindow.takeSnapShot() && FollowExternalWindow.IsWindowsStateChnage());
                     window.Kill();
+                    window.WaitForExit();
                     Wait.For(() => !FollowExternalWindow.takeSnapShot());
                 }
                 finally

@@ -68,7 +68,6 @@ namespace ScreenshotCaptureWithMouse
             this.Font = new System.Drawing.Font("Arial", 14F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Pixel, ((byte)(0)));
 
             this.meetingTitle = title;
-            Load += sswithMouseForm_Load;
             imgPro = new ImageProcessingSafe();
             externalWindowFollowUpTimer = new Timer();
             // A WinForms timer cannot tick faster than the system timer resolution, so 1 ms means
@@ -267,6 +266,7 @@ namespace ScreenshotCaptureWithMouse
 
         void drawBorderRect()
         {
+            IntPtr hdc = IntPtr.Zero;
             try
             {
                 // Held while the paused flag is read and the frame is drawn, so the colour matches
@@ -274,7 +274,7 @@ namespace ScreenshotCaptureWithMouse
                 FrameThread.mutexPaused.WaitOne();
                 // GetWindowDC covers the whole window, including the non-client border, so the
                 // frame can be drawn over the 3D border set in OnPaint.
-                IntPtr hdc = GetWindowDC(this.Handle);
+                hdc = GetWindowDC(this.Handle);
                 if ((int) hdc != 0)
                 {
                     using (Graphics g = Graphics.FromHdc(hdc))
@@ -325,8 +325,8 @@ namespace ScreenshotCaptureWithMouse
                             {
                                 // Rect mode uses a 24 px pen on an inset rectangle. On an 800x600
                                 // form it runs from x 8 to 793 and from y 5 to 593.
-                                Pen pen = new Pen(borderColor, 24);
-                                g.DrawRectangle(pen, 8, 5, this.Width - 15,this.Height - 12);
+                                using (Pen pen = new Pen(borderColor, 24))
+                                    g.DrawRectangle(pen, 8, 5, this.Width - 15,this.Height - 12);
                             }
                             else if (UCBCommands.sharingType == UCBCommands.SharingType.window)
                             {
@@ -342,12 +342,16 @@ namespace ScreenshotCaptureWithMouse
                         dragPanel.BackColor = borderColor;
                     }
                 }
-                ReleaseDC(this.Handle, hdc);
-                FrameThread.mutexPaused.ReleaseMutex();
             }
             catch (Exception e)
             {
                 Log.WriteLine(e.ToString());
+            }
+            finally
+            {
+                if ((int) hdc != 0)
+                    ReleaseDC(this.Handle, hdc);
+                FrameThread.mutexPaused.ReleaseMutex();
             }
         }
        
@@ -594,7 +598,8 @@ namespace ScreenshotCaptureWithMouse
             this.Width = r.Width;
             this.Height = r.Height;
             Location = r.Location;
-            Graphics formgraphics = Graphics.FromHdc(GetWindowDC(this.Handle));
+            IntPtr hdc = GetWindowDC(this.Handle);
+            Graphics formgraphics = Graphics.FromHdc(hdc);
             Color borderColor;
             if (FrameThread.isPaused)
             {
@@ -632,8 +637,10 @@ namespace ScreenshotCaptureWithMouse
             // Invalidate only queues a repaint. The frame below is drawn at once and is drawn
             // again later by OnPaint.
             Invalidate();
-            Pen p = new Pen(borderColor, 34);
-            formgraphics.DrawRectangle(p, 0, 0, this.Width + 10, this.Height);
+            using (Pen p = new Pen(borderColor, 34))
+                formgraphics.DrawRectangle(p, 0, 0, this.Width + 10, this.Height);
+            formgraphics.Dispose();
+            ReleaseDC(this.Handle, hdc);
 
 
         }

@@ -138,6 +138,9 @@ namespace UcbServerStub
                     break;
             }
 
+            // Printed before the answer goes out, so the line is there once the caller has its answer.
+            Print(string.Format("{0} {1} user={2} conf={3} -> {4} {5}{6}", req.HttpMethod, path, user, conf,
+                status, text, note == null ? "" : " (" + note + ")"));
             bytes = bytes ?? Encoding.UTF8.GetBytes(text);
             var res = ctx.Response;
             res.StatusCode = status;
@@ -145,8 +148,6 @@ namespace UcbServerStub
             res.ContentLength64 = bytes.Length;
             res.OutputStream.Write(bytes, 0, bytes.Length);
             res.Close();
-            Print(string.Format("{0} {1} user={2} conf={3} -> {4} {5}{6}", req.HttpMethod, path, user, conf,
-                status, text, note == null ? "" : " (" + note + ")"));
         }
 
         string Frame(Conference c, string conf, string user, byte[] body, string keyQuery, out string note)

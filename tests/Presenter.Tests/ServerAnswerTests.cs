@@ -57,6 +57,8 @@ namespace Presenter.Tests
             UCBCommands.serverURL = "http://127.0.0.1:" + Server.FreePort();
             WebException unreachable = Assert.Throws<WebException>(() => new HTTPRequestManager().StopScreenSharing());
             Assert.Equal(unreachable.Message, HTTPRequestManager.HandleWebException(unreachable));
+            FrameThread.LaunchSharing(null);
+            Assert.Throws<WebException>(() => FrameThread.StartSharing()); // the network error, not one of its own
         }
 
         [Fact]

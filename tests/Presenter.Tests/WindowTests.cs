@@ -38,6 +38,12 @@ namespace Presenter.Tests
         }
 
         [Fact]
+        public void StringIsSentToAWindowAsCopyData()
+        {
+            Assert.Null(Record.Exception(() => COPYDATA.SendMessage(IntPtr.Zero, "stop")));
+        }
+
+        [Fact]
         public void WindowListAndCoveredParts()
         {
             IntPtr lower, upper;

@@ -49,14 +49,14 @@ namespace PresenterWinForms35.Networking
             }
             Log.WriteLine("UploadRawData");
             byte[] byteArrayDesktop = ImageUtils.BmpToPNGByteArray(desktop);
-            // The key reference is replaced before the PNG check, so later deltas are diffed
-            // against this frame even if its PNG encoding failed and nothing was sent.
-            keyDesktop = new BitMapRaw(desktop);
             if (byteArrayDesktop == null) 
             {
                 Log.WriteLine("UploadRawData byteArrayDesktop == null");
                 return "";
             }
+            // Replaced only once the PNG is ready to send, so later deltas are diffed against a
+            // frame that was sent.
+            keyDesktop = new BitMapRaw(desktop);
 
             String responseString = UploadScreen(byteArrayDesktop, true, (UInt32)(byteArrayDesktop.Length));
             return responseString;
@@ -70,13 +70,13 @@ namespace PresenterWinForms35.Networking
 
             //upload the whole screen every 50th frame OR if we forced a keyframe OR the last upload by UCB failed
 
-            if ((keyFrameCount++ % 50 == 0) || bForceKeyFrame || UCBPacketHeader.lastPacketFailed 
+            if ((keyFrameCount++ % 50 == 0) || bForceKeyFrame || UCBPacketHeader.lastPacketFailed || keyDesktop == null
                 || (desktop.PixelFormat != System.Drawing.Imaging.PixelFormat.Format32bppRgb && 
                     desktop.PixelFormat != System.Drawing.Imaging.PixelFormat.Format32bppArgb &&
                     desktop.PixelFormat != System.Drawing.Imaging.PixelFormat.Format32bppPArgb))
             {
-                // Because the counter starts at 0, the first call always takes this branch, which
-                // sets keyDesktop before any diff uses it.
+                // Because the counter starts at 0, the first call always takes this branch; a
+                // frame comes here until a key frame has been encoded, so a diff always has one.
                 return UploadRawData(desktop);
             }
 

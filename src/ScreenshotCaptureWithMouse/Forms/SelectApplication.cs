@@ -81,7 +81,10 @@ namespace ScreenshotCaptureWithMouse.Forms
             if (hIcon == IntPtr.Zero)
                 hIcon = ST.PInvoke.USER32.LoadIcon(IntPtr.Zero, (IntPtr)IDI_APPLICATION);
 
-            Bitmap img = new Bitmap(System.Drawing.Icon.FromHandle(hIcon).ToBitmap(), 30, 30);
+            Bitmap img;
+            using (Icon icon = System.Drawing.Icon.FromHandle(hIcon))
+            using (Bitmap iconImage = icon.ToBitmap())
+                img = new Bitmap(iconImage, 30, 30);
             Image i;
             
             if (appArray[e.ItemIndex].image == null || (appArray[e.ItemIndex].imageRect.X == -32000 || appArray[e.ItemIndex].imageRect.Y == -32000))
@@ -99,6 +102,9 @@ namespace ScreenshotCaptureWithMouse.Forms
 
             TextRenderer.DrawText(e.Graphics, appArray[e.ItemIndex].Text, font, new Rectangle(e.Bounds.X + 50, e.Bounds.Y + 10, 150, 50), Color.Black, Color.White, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.WordBreak);
             e.Graphics.DrawImage(i, e.Bounds.X + 10, e.Bounds.Y + 60);
+            img.Dispose();
+            i.Dispose();
+            font.Dispose();
         }
         /// <summary>
         /// Any selection closes the dialog with OK at once. The count test skips the change event

@@ -68,10 +68,12 @@ namespace ScreenshotCaptureWithMouse.Forms
                 // A required update always ends the app, whether or not the installer is run.
                 if (UCBCommands.ucbUpdater.UpdateRequired)
                 {
-                    UpgradeDialogBox dlg = new UpgradeDialogBox(UpgradeDialogBox.Option.Required);
+                    DialogResult answer;
+                    using (UpgradeDialogBox dlg = new UpgradeDialogBox(UpgradeDialogBox.Option.Required))
+                        answer = dlg.ShowDialog();
                     // Anything but Cancel counts as consent: Upgrade returns Yes, and closing the
                     // window returns Cancel.
-                    if (dlg.ShowDialog() != DialogResult.Cancel)
+                    if (answer != DialogResult.Cancel)
                     {
                         OSInfo os = new OSInfo();
                         os.RunPresenterMSI(UCBCommands.winPresenterInstallerURL);
@@ -82,7 +84,9 @@ namespace ScreenshotCaptureWithMouse.Forms
                 else if (UCBCommands.ucbUpdater.UpdateOptional)
                 {
                     // Skipping an optional update lets startup continue.
-                    DialogResult ret = new UpgradeDialogBox(UpgradeDialogBox.Option.Optional).ShowDialog();
+                    DialogResult ret;
+                    using (UpgradeDialogBox dlg = new UpgradeDialogBox(UpgradeDialogBox.Option.Optional))
+                        ret = dlg.ShowDialog();
                     if (ret != DialogResult.Cancel)
                     {
                         OSInfo os = new OSInfo();

@@ -27,13 +27,13 @@ namespace ScreenshotCaptureWithMouse.ScreenCapture
 		public static void SendMessage(IntPtr hWnd, string str)
 		{
 
-			IntPtr lptr = IntPtrAlloc(str);
+			IntPtr lptr = Marshal.StringToHGlobalUni(str);
 
 			COPYDATASTRUCT data = new COPYDATASTRUCT
 			{
 				dwData = IntPtr.Zero,
 				lpData = lptr,
-				cbData = Marshal.SizeOf(str)
+				cbData = (str.Length + 1) * 2
 			};
 
 			IntPtr wptr = IntPtrAlloc(data);  // Alloc a struct

@@ -82,9 +82,9 @@ namespace ScreenshotCaptureWithMouse.ScreenCapture
 		{
 			int cursorX = 0, cursorY = 0;
 			Bitmap bmp = CaptureRect(x, y, width, height);
-			Bitmap bmpcursor = CaptureCursor(ref cursorX, ref cursorY);
 			if (bmp == null)
 				return null;
+			Bitmap bmpcursor = CaptureCursor(ref cursorX, ref cursorY);
 			using (Graphics gScreen = Graphics.FromImage(bmp))
 			{
 				if ((cursorX >= x && cursorY >= y) && (cursorX <= x + width && cursorY <= y + height))
@@ -99,12 +99,14 @@ namespace ScreenshotCaptureWithMouse.ScreenCapture
 				}
 				gScreen.Flush();
 			}
+			if (null != bmpcursor)
+				bmpcursor.Dispose();
 			return bmp;
 		}
 
 		public static Bitmap CaptureAppRectWithCursor(IntPtr hWnd, Rectangle bounds, ref Boolean startPause)
 		{
-			if (bounds.Width <= 0 || bounds.Height <= 0)
+			if (bounds.Width <= 10 || bounds.Height <= 10)
 				return null;
 			Bitmap bmp = new Bitmap(bounds.Width - 10, bounds.Height - 10, PixelFormat.Format32bppRgb);
 			using (Graphics gScreen = Graphics.FromImage(bmp))
@@ -153,6 +155,8 @@ namespace ScreenshotCaptureWithMouse.ScreenCapture
 					else
 					{
 						startPause = IsAppNotDisplayedOnScreen(bounds, rectList, gScreen);
+						gScreen.Dispose();
+						bmp.Dispose();
 						return null;
 					}
 				}
@@ -163,7 +167,7 @@ namespace ScreenshotCaptureWithMouse.ScreenCapture
 			{
 				if (bmp != null)
 				{
-					Rectangle cursorDestRect = new Rectangle(cursorX - bounds.X, cursorY - bounds.Y, bmpcursor.Width, bmpcursor.Height);
+					Rectangle cursorDestRect = new Rectangle(cursorX - bounds.X - 5, cursorY - bounds.Y - 5, bmpcursor.Width, bmpcursor.Height);
 					using (Graphics gScreen = Graphics.FromImage(bmp))
 					{
 						gScreen.DrawImage(bmpcursor, cursorDestRect);
@@ -178,6 +182,8 @@ namespace ScreenshotCaptureWithMouse.ScreenCapture
 					return bmp;
 				}
 			}
+			if (null != bmpcursor)
+				bmpcursor.Dispose();
 			return bmp;
 		}
 

@@ -23,6 +23,7 @@ namespace ScreenshotCaptureWithMouse.UCB
 
 		public static bool closingApp = false;
 		public static IntPtr HwndAppSharing;
+		static int captureRun = 0; // the newest capture loop; an older one ends at its next check
 
 		public static void LaunchSharing(GuiThread form)
 		{
@@ -43,13 +44,16 @@ namespace ScreenshotCaptureWithMouse.UCB
 			}
 			catch (System.Net.WebException webEx) //screen sharing already in progress
 			{
-				if (new System.IO.StreamReader(webEx.Response.GetResponseStream()).ReadToEnd().Contains("ScreenSharing already in progress"))
+				using (System.Net.WebResponse response = webEx.Response)
 				{
-					Log.WriteLine("Screen sharing by another presenter is already in progress. End that screen share and we'll try again.");
-					httpReqManager.StopScreenSharing();
-					httpReqManager.StartScreenSharing();
+					if (response != null && new System.IO.StreamReader(response.GetResponseStream()).ReadToEnd().Contains("ScreenSharing already in progress"))
+					{
+						Log.WriteLine("Screen sharing by another presenter is already in progress. End that screen share and we'll try again.");
+						httpReqManager.StopScreenSharing();
+						httpReqManager.StartScreenSharing();
+					}
+					else throw webEx;
 				}
-				else throw webEx;
 			}
 
 			if (UCBCommands.sharingType == UCBCommands.SharingType.desktop)
@@ -110,13 +114,14 @@ namespace ScreenshotCaptureWithMouse.UCB
 			isCapturing = true;
 			bool bForceKeyFrame = true;
 			bool lastFrameFailStatus = false;
+			int run = ++captureRun;
 			ThreadPool.QueueUserWorkItem(new WaitCallback(state =>
 			{
 				Log.WriteLine("CaptureRectWithCursor started isCapturing:" + isCapturing);
 				try
 				{
 					Thread.CurrentThread.IsBackground = false;
-					while (isCapturing && !isPaused)
+					while (isCapturing && !isPaused && run == captureRun)
 					{
 						if (!_guiThread.IsMainWindowVisible())
 						{
@@ -204,6 +209,7 @@ namespace ScreenshotCaptureWithMouse.UCB
 		{
 			isCapturing = true;
 			bool bForceKeyFrame = true;
+			int run = ++captureRun;
 
 			ThreadPool.QueueUserWorkItem(new WaitCallback(state =>
 			{
@@ -211,7 +217,7 @@ namespace ScreenshotCaptureWithMouse.UCB
 				{
 					Thread.CurrentThread.IsBackground = false;
 					Boolean lastFrameFailedStatus = false;
-					while (isCapturing && !isPaused)
+					while (isCapturing && !isPaused && run == captureRun)
 					{
 						Rectangle rect = ST.PInvoke.USER32.GetWindowRectangle(hWnd);
 						Boolean frameSkipDueToVisibility = false;
@@ -224,7 +230,7 @@ namespace ScreenshotCaptureWithMouse.UCB
 								Log.WriteLine("ERROR: CaptureAppRectWithCursor returned null");
 								continue;
 							}
-							if (isCapturing && !isPaused) // in-flight thread after stop sharing? don't send anything then!
+							if (isCapturing && !isPaused && run == captureRun) // in-flight thread after stop sharing? don't send anything then!
 							{
 								UCBFrameResponse response = new UCBFrameResponse(ucbDisplay.SendToUCB(bmpScreenCapture, bForceKeyFrame));
 

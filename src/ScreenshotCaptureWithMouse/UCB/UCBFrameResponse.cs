@@ -49,6 +49,7 @@ namespace ScreenshotCaptureWithMouse.UCB
 			}
 			catch
 			{
+				exception = new UCBFrameResponseException(Properties.LocalizableStrings.UnKnown + ", " + Properties.LocalizableStrings.ClosePresenter, "");
 			}
 		}
 

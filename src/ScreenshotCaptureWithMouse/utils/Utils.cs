@@ -39,8 +39,8 @@ namespace ScreenshotCaptureWithMouse.utils
 			Log.WriteLine(String.Format("Downloaded to {0} from {1}", tempPath, downloadURL));
 
 			// run tempPath
-			Process process = new Process { StartInfo = { FileName = "msiexec", Arguments = "/i \"" + tempPath + "\"" } };
-			process.Start();
+			using (Process process = new Process { StartInfo = { FileName = "msiexec", Arguments = "/i \"" + tempPath + "\"" } })
+				process.Start();
 		}
 
 	}

@@ -17,13 +17,13 @@ namespace Presenter
         /// <summary>
         /// Handles UI-thread exceptions: it reports the error and then ends the message loop.
         /// </summary>
-        private static void FormExeptionHandler(object sender, ThreadExceptionEventArgs e)
+        private static void FormExceptionHandler(object sender, ThreadExceptionEventArgs e)
         {
-            GenericExeptionHandler(e.Exception);
+            GenericExceptionHandler(e.Exception);
             Application.Exit();
         }
 
-        private static void GenericExeptionHandler(object e)
+        private static void GenericExceptionHandler(object e)
         {
             if (e is WebException)
             {
@@ -48,63 +48,61 @@ namespace Presenter
             {
                 // Joins the arguments with a leading space for each one, so "a b" becomes " a b".
                 // The later Contains checks look at this joined text.
-                string str = string.Empty;
-                foreach (string str2 in args)
+                string launchString = string.Empty;
+                foreach (string arg in args)
                 {
-                    str = str + " " + str2;
+                    launchString = launchString + " " + arg;
                 }
-                Log.WriteLine("args: " + str);
+                Log.WriteLine("args: " + launchString);
                 Log.WriteLine("**************** Presenter is started ****************");
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 |
                     SecurityProtocolType.Tls12;
-                // Delegate.Combine adds to any callback already set. With a multicast delegate
-                // only the last one's result counts, and this one accepts only certificates with
-                // no policy errors.
-                ServicePointManager.ServerCertificateValidationCallback =
-                    (RemoteCertificateValidationCallback)Delegate.Combine(ServicePointManager.ServerCertificateValidationCallback, (RemoteCertificateValidationCallback)delegate (object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+                // This adds to any callback already set. With a multicast delegate only the last
+                // one's result counts, and this one accepts only certificates with no policy errors.
+                ServicePointManager.ServerCertificateValidationCallback +=
+                    delegate (object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors sslPolicyErrors)
                     {
                         return sslPolicyErrors == SslPolicyErrors.None;
-                    });
-                Application.ThreadException += new ThreadExceptionEventHandler(Program.FormExeptionHandler);
+                    };
+                Application.ThreadException += new ThreadExceptionEventHandler(Program.FormExceptionHandler);
                 // CatchException sends UI-thread exceptions to ThreadException, so the process
                 // does not crash.
                 Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
-                AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(Program.MainExeptionHandler);
+                AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(Program.MainExceptionHandler);
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
                 if (args.Length != 0)
                 {
                     // If a window titled DalriNor, the sharing frame's title, already exists, this
                     // run only acts on that copy and does not start a new session.
-                    IntPtr ptr = ST.PInvoke.USER32.FindWindow(null, "DalriNor");
-                    if (ptr != IntPtr.Zero)
+                    IntPtr runningFrame = ST.PInvoke.USER32.FindWindow(null, "DalriNor");
+                    if (runningFrame != IntPtr.Zero)
                     {
-                        // 0x112 with 0xF060 is WM_SYSCOMMAND with SC_CLOSE. It asks the running
-                        // copy to close.
-                        uint msg = 0x112;
-                        int wParam = 0xf060;
-                        StringBuilder lpString = new StringBuilder(0x100);
-                        ST.PInvoke.USER32.GetWindowText(ptr, lpString, lpString.Capacity);
-                        Console.WriteLine(lpString.ToString());
-                        if (str.Contains("stop"))
+                        // SC_CLOSE through WM_SYSCOMMAND asks the running copy to close.
+                        const uint WM_SYSCOMMAND = 0x112;
+                        const int SC_CLOSE = 0xf060;
+                        StringBuilder title = new StringBuilder(0x100);
+                        ST.PInvoke.USER32.GetWindowText(runningFrame, title, title.Capacity);
+                        Console.WriteLine(title.ToString());
+                        if (launchString.Contains("stop"))
                         {
-                            ST.PInvoke.USER32.PostMessage(ptr, msg, wParam, 0);
+                            ST.PInvoke.USER32.PostMessage(runningFrame, WM_SYSCOMMAND, SC_CLOSE, 0);
                         }
                     }
-                    else if (str.Contains("userid"))
+                    else if (launchString.Contains("userid"))
                     {
                         // Parsing runs on the still-escaped text, before UnescapeDataString.
-                        UCBCommands.HandleLanchString(str);
-                        str = Uri.UnescapeDataString(str);
+                        UCBCommands.HandleLanchString(launchString);
+                        launchString = Uri.UnescapeDataString(launchString);
                         string name;
-                        if (str.IndexOf("--client=endo&") != -1)
+                        if (launchString.IndexOf("--client=endo&") != -1)
                         {
-                            string[] strArray2 = str.Split(new char[] {
+                            string[] parts = launchString.Split(new char[] {
                                 '='
                             });
                             // Takes whatever follows the last '=' as the language. An empty value
                             // falls back to "en".
-                            name = strArray2[strArray2.Length - 1];
+                            name = parts[parts.Length - 1];
                             name = string.IsNullOrEmpty(name) ? "en" : name;
                         }
                         else
@@ -146,9 +144,9 @@ namespace Presenter
             Log.Close();
         }
 
-        private static void MainExeptionHandler(object sender, UnhandledExceptionEventArgs e)
+        private static void MainExceptionHandler(object sender, UnhandledExceptionEventArgs e)
         {
-            GenericExeptionHandler(e.ExceptionObject);
+            GenericExceptionHandler(e.ExceptionObject);
             Application.Exit();
         }
 

@@ -35,12 +35,12 @@ namespace ScreenshotCaptureWithMouse
         /// after the user has resumed once. It is ignored again after the user pauses. Only user
         /// actions in DoStartPauseSharing change it.
         /// </summary>
-        private bool bIngoreWinowStateChange = true;
+        private bool bIgnoreWindowStateChange = true;
         private string meetingTitle;
         readonly Timer formLoadTimer = new Timer();
-        private readonly Color ColorEvroTroGreen = Color.FromArgb(255, 121, 0);
-        private readonly Color ColorEvroTroRed = Color.FromArgb(003, 154, 15);
-        private readonly Color ColorEvroTroYellow = Color.FromArgb(186, 193, 199);
+        private readonly Color ColorEvroTroOrange = Color.FromArgb(255, 121, 0);
+        private readonly Color ColorEvroTroGreen = Color.FromArgb(003, 154, 15);
+        private readonly Color ColorEvroTroGrey = Color.FromArgb(186, 193, 199);
 
         private IContainer components = null;
         private PictureBox ssWithMouseViewer;
@@ -196,7 +196,7 @@ namespace ScreenshotCaptureWithMouse
                 // handled, and the snapshot saved below still becomes the new baseline.
                 if (FollowExternalWindow.IsWindowsStateChnage()) 
                 {
-                    if (!bIngoreWinowStateChange)
+                    if (!bIgnoreWindowStateChange)
                     {
                         DoStartPauseSharing(false);
                     }
@@ -247,12 +247,12 @@ namespace ScreenshotCaptureWithMouse
                 // The low 16 bits of wParam go to DPIX and the high 16 bits to DPIY; for wParam
                 // 0x00780078 both are 120. The short cast sign-extends, which has no effect on DPI
                 // values below 32768.
-                int hiWord = unchecked((short) unchecked((int) wParam));
-                int loWord = unchecked((short) unchecked(((uint) wParam) >> 16));
+                int loWord = unchecked((short) unchecked((int) wParam));
+                int hiWord = unchecked((short) unchecked(((uint) wParam) >> 16));
                 
-                CaptureScreen.DPIX = hiWord;
-                CaptureScreen.DPIY = loWord;
-                Log.WriteLine("Screen DPI was changed to x=" + hiWord + " y=" + loWord);
+                CaptureScreen.DPIX = loWord;
+                CaptureScreen.DPIY = hiWord;
+                Log.WriteLine("Screen DPI was changed to x=" + loWord + " y=" + hiWord);
                 return;
             }
         }
@@ -275,14 +275,14 @@ namespace ScreenshotCaptureWithMouse
                 // GetWindowDC covers the whole window, including the non-client border, so the
                 // frame can be drawn over the 3D border set in OnPaint.
                 hdc = GetWindowDC(this.Handle);
-                if ((int) hdc != 0)
+                if (hdc != IntPtr.Zero)
                 {
                     using (Graphics g = Graphics.FromHdc(hdc))
                     {
                         Color borderColor;
                         if (FrameThread.isPaused)
                         {
-                            borderColor = ColorEvroTroGreen;
+                            borderColor = ColorEvroTroOrange;
                         }
                         else
                         {
@@ -290,7 +290,7 @@ namespace ScreenshotCaptureWithMouse
                             // controls are hidden and the frame takes the failure colour.
                             if (UCBPacketHeader.lastPacketFailed)
                             {
-                                borderColor = ColorEvroTroYellow;
+                                borderColor = ColorEvroTroGrey;
                                 activelySharingGif.Visible = false;
                                 activeSharingPausedLabel.Visible = false;
                                 sharePauseLabel.Visible = false;
@@ -312,7 +312,7 @@ namespace ScreenshotCaptureWithMouse
                                     sharePauseLabel.Visible = true;
                                     animatedDotsPicBox.Visible = true;
                                 }
-                                borderColor = ColorEvroTroRed;
+                                borderColor = ColorEvroTroGreen;
                             }
                         }
                         // The pen is centred on the rectangle, so only the inner half of each
@@ -349,7 +349,7 @@ namespace ScreenshotCaptureWithMouse
             }
             finally
             {
-                if ((int) hdc != 0)
+                if (hdc != IntPtr.Zero)
                     ReleaseDC(this.Handle, hdc);
                 FrameThread.mutexPaused.ReleaseMutex();
             }
@@ -483,7 +483,7 @@ namespace ScreenshotCaptureWithMouse
                 // Only user actions move the ignore flag. Toggles caused by window-state changes
                 // leave it as it is.
                 if (UserAction) { 
-                     bIngoreWinowStateChange = false;
+                     bIgnoreWindowStateChange = false;
                 }
             }
             else
@@ -500,7 +500,7 @@ namespace ScreenshotCaptureWithMouse
                 }
                 if (UserAction)
                 {
-                    bIngoreWinowStateChange = true;
+                    bIgnoreWindowStateChange = true;
                  }
             }
             // In window mode the invalidate leads to OnPaint, which draws the frame again. The
@@ -590,10 +590,9 @@ namespace ScreenshotCaptureWithMouse
 
         void redrawShareWindow()
         {
-            RECT r = new RECT();
             // The form takes the shared window's bounds before the frame is drawn, so the frame
             // uses the new size.
-            r = (RECT)GetWindowRectangle(currentWindowSnap.Handle);
+            RECT r = GetWindowRectangle(currentWindowSnap.Handle);
             
             this.Width = r.Width;
             this.Height = r.Height;
@@ -603,13 +602,13 @@ namespace ScreenshotCaptureWithMouse
             Color borderColor;
             if (FrameThread.isPaused)
             {
-                borderColor = ColorEvroTroGreen;
+                borderColor = ColorEvroTroOrange;
             }
             else
             {
                 if (UCBPacketHeader.lastPacketFailed)
                 {
-                    borderColor = ColorEvroTroYellow;
+                    borderColor = ColorEvroTroGrey;
                     activelySharingGif.Visible = false;
                     activeSharingPausedLabel.Visible = false;
                     sharePauseLabel.Visible = false;
@@ -631,7 +630,7 @@ namespace ScreenshotCaptureWithMouse
                         sharePauseLabel.Visible = true;
                         animatedDotsPicBox.Visible = true;
                     }
-                    borderColor = ColorEvroTroRed;
+                    borderColor = ColorEvroTroGreen;
                 }
             }
             // Invalidate only queues a repaint. The frame below is drawn at once and is drawn
@@ -802,7 +801,7 @@ namespace ScreenshotCaptureWithMouse
             panelName.Region = new Region(gp);
         }
 
-        private void SharingStartPauseButton_MouseHover_1(object sender, EventArgs e)
+        private void SharingStartPauseButton_MouseHover(object sender, EventArgs e)
         {
             tooltipPanel.Visible = true;
             trianglePicBox.Visible = true;
@@ -997,7 +996,7 @@ namespace ScreenshotCaptureWithMouse
             this.SharingStartPauseButton.UseVisualStyleBackColor = false;
             this.SharingStartPauseButton.Click += new EventHandler(this.SharingStartPauseButton_Click);
             this.SharingStartPauseButton.MouseLeave += new EventHandler(this.SharingStartPauseButton_MouseLeave);
-            this.SharingStartPauseButton.MouseHover += new EventHandler(this.SharingStartPauseButton_MouseHover_1);
+            this.SharingStartPauseButton.MouseHover += new EventHandler(this.SharingStartPauseButton_MouseHover);
             // 
             // SharingStopButton
             // 

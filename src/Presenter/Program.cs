@@ -92,7 +92,7 @@ namespace Presenter
                     else if (launchString.Contains("userid"))
                     {
                         // Parsing runs on the still-escaped text, before UnescapeDataString.
-                        UCBCommands.HandleLanchString(launchString);
+                        UCBCommands.HandleLaunchString(launchString);
                         launchString = Uri.UnescapeDataString(launchString);
                         string name;
                         if (launchString.IndexOf("--client=endo&") != -1)

@@ -30,7 +30,7 @@ namespace ScreenshotCaptureWithMouse
 				string LogDir = Environment.GetEnvironmentVariable("LocalAppData") +
 					@"\Mitel\Logs";
 				Directory.CreateDirectory(LogDir);
-				RomoveOldLogs(LogDir);
+				RemoveOldLogs(LogDir);
 				textLogWriter = File.AppendText(LogDir + @"\\" + @"Presenter_" +
 					DateTime.Now.ToString("yyMMdd") + ".log");
 			}
@@ -39,7 +39,7 @@ namespace ScreenshotCaptureWithMouse
 				textLogWriter = null;
 			}
 		}
-		static void RomoveOldLogs(string directory)
+		static void RemoveOldLogs(string directory)
 		{
 			try
 			{

@@ -194,7 +194,7 @@ namespace ScreenshotCaptureWithMouse
             {
                 // State is checked before size. When both change in one tick only the state is
                 // handled, and the snapshot saved below still becomes the new baseline.
-                if (FollowExternalWindow.IsWindowsStateChnage()) 
+                if (FollowExternalWindow.IsWindowStateChanged()) 
                 {
                     if (!bIgnoreWindowStateChange)
                     {
@@ -207,7 +207,7 @@ namespace ScreenshotCaptureWithMouse
                 }
                 // Saved on every tick, so each comparison is against the previous tick, not
                 // against the state at start.
-                FollowExternalWindow.saveSanpShot();
+                FollowExternalWindow.saveSnapShot();
             }
             else
             {

@@ -146,7 +146,7 @@ namespace Presenter.Tests
         {
             using (FakeServer fake = new FakeServer(path => Tuple.Create(200, path.EndsWith("/frame") ? answer : "OK")))
             {
-                UCBCommands.HandleLanchString("server=" + Uri.EscapeDataString(fake.Url) + "&userid=ann&conferenceid=1&sharingtype=desktop");
+                UCBCommands.HandleLaunchString("server=" + Uri.EscapeDataString(fake.Url) + "&userid=ann&conferenceid=1&sharingtype=desktop");
                 string message = Share(() => fake.Asked.ToString().Contains("/screensharing/stop"));
                 Assert.Equal(stops, fake.Asked.ToString().Contains("/screensharing/stop"));
                 Assert.Equal(showsMessage ? new UCBFrameResponse(answer).exception.Message : null, message);

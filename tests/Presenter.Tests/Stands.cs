@@ -56,7 +56,7 @@ namespace Presenter.Tests
         /// </summary>
         public void Join(string conference, string user = "ann", string sharingType = "desktop")
         {
-            UCBCommands.HandleLanchString(Link(conference, user, sharingType));
+            UCBCommands.HandleLaunchString(Link(conference, user, sharingType));
         }
 
         /// <summary>

@@ -10,14 +10,14 @@ namespace Presenter.Tests
         [Fact]
         public void LaunchLinkGivesServerUserConferenceAndSharingType()
         {
-            UCBCommands.HandleLanchString(" presenter://server=http%3A%2F%2F127.0.0.1%3A8400&userid=ann%20lee&conferenceid=42&sharingtype=window/");
+            UCBCommands.HandleLaunchString(" presenter://server=http%3A%2F%2F127.0.0.1%3A8400&userid=ann%20lee&conferenceid=42&sharingtype=window/");
             Assert.Equal("http://127.0.0.1:8400", UCBCommands.serverURL);
             Assert.Equal("ann lee", UCBCommands.userID);
             Assert.Equal("42", UCBCommands.conferenceID);
             Assert.Equal(UCBCommands.SharingType.window, UCBCommands.sharingType);
             Assert.False(UCBCommands.IsEndo);
 
-            UCBCommands.HandleLanchString(" --client=endo&server=http%3A%2F%2Fhost%3A1&userid=bo&conferenceid=7&sharingtype=rect&lang=fr/");
+            UCBCommands.HandleLaunchString(" --client=endo&server=http%3A%2F%2Fhost%3A1&userid=bo&conferenceid=7&sharingtype=rect&lang=fr/");
             Assert.True(UCBCommands.IsEndo);
             Assert.Equal(UCBCommands.SharingType.rect, UCBCommands.sharingType);
             Assert.Equal("http://host:1", UCBCommands.serverURL);

@@ -26,7 +26,7 @@ namespace CalleLioPresenter.UCB
 		/// Reads the still-escaped launch link: an optional scheme, then key=value pairs joined by
 		/// '&amp;' with percent-escaped values; a trailing '/' is dropped.
 		/// </summary>
-		public static void HandleLanchString(string launchString)
+		public static void HandleLaunchString(string launchString)
 		{
 			string link = launchString.Trim().TrimEnd('/');
 			int colon = link.IndexOf(':');

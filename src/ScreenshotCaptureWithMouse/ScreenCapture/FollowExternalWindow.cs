@@ -18,7 +18,7 @@ namespace ScreenshotCaptureWithMouse.ScreenCapture
 			_hWnd = HWnd;
 			CalleLioPresenter.Snap.EnumMainWindows.WindowShow(HWnd);
 			takeSnapShot();
-			saveSanpShot();
+			saveSnapShot();
 		}
 
 		public static Boolean takeSnapShot()
@@ -31,13 +31,13 @@ namespace ScreenshotCaptureWithMouse.ScreenCapture
 			return true;
 		}
 
-		public static void saveSanpShot()
+		public static void saveSnapShot()
 		{
 			previousStatus = currentStatus;
 			previousRect = currentRect;
 		}
 
-		public enum FolloWResult: int
+		public enum FollowResult: int
 		{
 			None = 0,
 			InvalidateWindow = 1,
@@ -54,7 +54,7 @@ namespace ScreenshotCaptureWithMouse.ScreenCapture
 			return false;
 		}
 
-		public static Boolean IsWindowsStateChnage()
+		public static Boolean IsWindowStateChanged()
 		{
 			if (currentStatus != previousStatus)
 			{

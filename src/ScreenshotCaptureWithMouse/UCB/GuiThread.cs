@@ -9,7 +9,7 @@ namespace ScreenshotCaptureWithMouse.UCB
 	{
 		//Common.
 		public Form _form;
-		public DelagateFormClose FormClose;
+		public DelegateFormClose FormClose;
 		public DelegateFrameSendStatusChange FrameSendStatusChange;
 		public bool _IsClosing = false;
 
@@ -45,7 +45,7 @@ namespace ScreenshotCaptureWithMouse.UCB
 
 		void FormClosing()
 		{
-			_IsClosing = true; ;
+			_IsClosing = true;
 		}
 
 		public void ShowMessageAndExit(String message)
@@ -76,7 +76,7 @@ namespace ScreenshotCaptureWithMouse.UCB
             return false;
         }
 
-        public delegate void DelagateFormClose(String message);
+        public delegate void DelegateFormClose(String message);
 		public delegate void DelegateFrameSendStatusChange(Boolean fail);
 	}
 }

@@ -12,9 +12,9 @@ namespace ScreenshotCaptureWithMouse.utils
 
 		private string GetAppAssemblyVersion()
 		{
-			var localAssemlbyVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
+			var localAssemblyVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
 
-			return AppAssemblyVersion = localAssemlbyVersion.FileVersion;
+			return AppAssemblyVersion = localAssemblyVersion.FileVersion;
 		}
 
 		public void GetInfo()

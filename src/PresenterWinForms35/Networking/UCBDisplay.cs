@@ -58,8 +58,7 @@ namespace PresenterWinForms35.Networking
             // frame that was sent.
             keyDesktop = new BitMapRaw(desktop);
 
-            String responseString = UploadScreen(byteArrayDesktop, true, (UInt32)(byteArrayDesktop.Length));
-            return responseString;
+            return UploadScreen(byteArrayDesktop, true, (UInt32)(byteArrayDesktop.Length));
         }
 
         public string SendToUCB(Bitmap desktop, bool bForceKeyFrame)
@@ -101,23 +100,23 @@ namespace PresenterWinForms35.Networking
                 return UploadRawData(desktop);
             }
 
-            byte[] dataWithHeader;
+            byte[] payload;
 
             //compress the RLE pixels
             if (imgPro._imageTransferType == ImageProcessingSafe.ImageTransferType.XoredRLE)
             {
                 byte[] compressedData;
                 CompressionHelper.CompressData(xoredRLE, out compressedData);
-                dataWithHeader = compressedData;
+                payload = compressedData;
             }
             else
             {
-                dataWithHeader = xoredRLE;
+                payload = xoredRLE;
             }
 
             // The header carries imgPro's uncompressed size, not the length of the possibly
             // compressed payload.
-            String responseString = UploadScreen(dataWithHeader, false, imgPro.unCompressedSize);
+            String responseString = UploadScreen(payload, false, imgPro.unCompressedSize);
             // This pause follows delta uploads only, never key frames.
             System.Threading.Thread.Sleep(150);
             

@@ -68,9 +68,9 @@ namespace ScreenshotCaptureWithMouse.ScreenCapture
 
 		public static string HandleStringMessage(ref System.Windows.Forms.Message m)
 		{
-			COPYDATASTRUCT mystr = (COPYDATASTRUCT)m.GetLParam(typeof(COPYDATASTRUCT));
+			COPYDATASTRUCT copyData = (COPYDATASTRUCT)m.GetLParam(typeof(COPYDATASTRUCT));
 
-			return Marshal.PtrToStringUni(mystr.lpData);
+			return Marshal.PtrToStringUni(copyData.lpData);
 
 		}
 	}

@@ -18,25 +18,25 @@ namespace ScreenshotCaptureWithMouse.ScreenCapture
 		static Bitmap CaptureRect(int x, int y, int width, int height)
 		{
 			IntPtr hDesk = USER32.GetDesktopWindow();
-			IntPtr hSrce = USER32.GetDC(hDesk);
-			IntPtr hDest = GDI32.CreateCompatibleBitmap(hSrce, width, height);
+			IntPtr hdcSrc = USER32.GetDC(hDesk);
+			IntPtr hBitmap = GDI32.CreateCompatibleBitmap(hdcSrc, width, height);
 			Bitmap bmpScreenshot = null;
 
-			if (hDest != IntPtr.Zero)
+			if (hBitmap != IntPtr.Zero)
 			{
-				IntPtr hdcDest = GDI32.CreateCompatibleDC(hSrce);
-				IntPtr hOld = GDI32.SelectObject(hdcDest, hDest);
+				IntPtr hdcDest = GDI32.CreateCompatibleDC(hdcSrc);
+				IntPtr hOld = GDI32.SelectObject(hdcDest, hBitmap);
 
-				GDI32.BitBlt(hdcDest, 0, 0, width, height, hSrce, x, y, 0x00CC0020);  // SRCCOPY
+				GDI32.BitBlt(hdcDest, 0, 0, width, height, hdcSrc, x, y, 0x00CC0020);  // SRCCOPY
 
-				bmpScreenshot = Bitmap.FromHbitmap(hDest);
+				bmpScreenshot = Bitmap.FromHbitmap(hBitmap);
 
 				GDI32.SelectObject(hdcDest, hOld);
 				GDI32.DeleteDC(hdcDest);
-				GDI32.DeleteObject(hDest);
+				GDI32.DeleteObject(hBitmap);
 			}
 
-			USER32.ReleaseDC(hDesk, hSrce);
+			USER32.ReleaseDC(hDesk, hdcSrc);
 			GC.Collect();
 			return bmpScreenshot;
 		}
@@ -52,8 +52,7 @@ namespace ScreenshotCaptureWithMouse.ScreenCapture
 		static Bitmap CaptureCursor(ref int x, ref int y)
 		{
 			Bitmap bmp = null;
-			USER32.CURSORINFO cursorInfo;
-			cursorInfo = new USER32.CURSORINFO();
+			USER32.CURSORINFO cursorInfo = new USER32.CURSORINFO();
 			cursorInfo.cbSize = Marshal.SizeOf(cursorInfo);
 			if (USER32.GetCursorInfo(out cursorInfo))
 			{

@@ -70,40 +70,39 @@ namespace ScreenshotCaptureWithMouse.Forms
 
         private void runningApplistView_DrawItem(System.Object sender, System.Windows.Forms.DrawListViewItemEventArgs e)
         {
-            IntPtr hIcon = new IntPtr();
             const uint WM_GETICON = 0x007F;
             const int IDI_APPLICATION = 32512;
-            IntPtr GetIcon_Small = new IntPtr(2);
-            hIcon = ST.PInvoke.USER32.SendMessage(appArray[e.ItemIndex].Handle, WM_GETICON, GetIcon_Small, IntPtr.Zero);
+            IntPtr ICON_SMALL = new IntPtr(2);
+            IntPtr hIcon = ST.PInvoke.USER32.SendMessage(appArray[e.ItemIndex].Handle, WM_GETICON, ICON_SMALL, IntPtr.Zero);
 
             // A zero handle means the window gave no icon, so the stock application icon is drawn
             // instead.
             if (hIcon == IntPtr.Zero)
                 hIcon = ST.PInvoke.USER32.LoadIcon(IntPtr.Zero, (IntPtr)IDI_APPLICATION);
 
-            Bitmap img;
+            Bitmap appIcon;
             using (Icon icon = System.Drawing.Icon.FromHandle(hIcon))
             using (Bitmap iconImage = icon.ToBitmap())
-                img = new Bitmap(iconImage, 30, 30);
-            Image i;
+                appIcon = new Bitmap(iconImage, 30, 30);
+            Image preview;
             
             if (appArray[e.ItemIndex].image == null || (appArray[e.ItemIndex].imageRect.X == -32000 || appArray[e.ItemIndex].imageRect.Y == -32000))
-                i = winImage;
+                preview = winImage;
             else
-                i = appArray[e.ItemIndex].image;
+                preview = appArray[e.ItemIndex].image;
 
             Font font = new Font("Arial", 10);
             // Shrinks the thumbnail by 50 on each side unless that leaves nothing. A 200 by 240
             // tile gives 150 by 190, while a tile 40 wide keeps all 40.
-            i = i.GetThumbnailImage(e.Bounds.Width - 50 > 0 ? e.Bounds.Width - 50 : e.Bounds.Width, e.Bounds.Height - 50 > 0 ? e.Bounds.Height - 50 : e.Bounds.Height, null, new IntPtr());
+            preview = preview.GetThumbnailImage(e.Bounds.Width - 50 > 0 ? e.Bounds.Width - 50 : e.Bounds.Width, e.Bounds.Height - 50 > 0 ? e.Bounds.Height - 50 : e.Bounds.Height, null, new IntPtr());
             // Layout within the tile: icon at (20, 20), title in a 150 by 50 box from x 50,
             // thumbnail from y 60.
-            e.Graphics.DrawImage(img, e.Bounds.X+20, e.Bounds.Y+20);
+            e.Graphics.DrawImage(appIcon, e.Bounds.X+20, e.Bounds.Y+20);
 
             TextRenderer.DrawText(e.Graphics, appArray[e.ItemIndex].Text, font, new Rectangle(e.Bounds.X + 50, e.Bounds.Y + 10, 150, 50), Color.Black, Color.White, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.WordBreak);
-            e.Graphics.DrawImage(i, e.Bounds.X + 10, e.Bounds.Y + 60);
-            img.Dispose();
-            i.Dispose();
+            e.Graphics.DrawImage(preview, e.Bounds.X + 10, e.Bounds.Y + 60);
+            appIcon.Dispose();
+            preview.Dispose();
             font.Dispose();
         }
         /// <summary>

@@ -36,14 +36,14 @@ namespace ScreenshotCaptureWithMouse.Forms
             // Any failure in these steps is logged and shown, and sets CloseApp.
             try
             {
-                OSInfo ostype = new OSInfo();
-                ostype.GetInfo();
-                HTTPRequestManager hh = new HTTPRequestManager();
-                hh.GetSharingInfo();
+                OSInfo osInfo = new OSInfo();
+                osInfo.GetInfo();
+                HTTPRequestManager requestManager = new HTTPRequestManager();
+                requestManager.GetSharingInfo();
 
-                hh.PostPresenterStartedEvent();
+                requestManager.PostPresenterStartedEvent();
 
-                UCBCommands.GetVersionUpdateInfo(ostype.AppAssemblyVersion);
+                UCBCommands.GetVersionUpdateInfo(osInfo.AppAssemblyVersion);
             }
             catch (Exception exc)
             {

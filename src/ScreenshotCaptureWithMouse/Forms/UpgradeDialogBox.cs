@@ -19,10 +19,10 @@ namespace ScreenshotCaptureWithMouse.Forms
         private System.Windows.Forms.Button _btnCancel;
         private System.Windows.Forms.Button _btnUpgrade;
 
-        public UpgradeDialogBox(Option e)
+        public UpgradeDialogBox(Option option)
         {
             InitializeComponent();
-            _option = e;
+            _option = option;
         }
 
         /// <summary>

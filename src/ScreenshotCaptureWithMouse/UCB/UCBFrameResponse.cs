@@ -33,12 +33,12 @@ namespace ScreenshotCaptureWithMouse.UCB
 				IsError = true;
 				String errorMessage = Properties.LocalizableStrings.UnKnown; //default unknown error.
 
-				string[] str = response.Replace("ERROR&", "").Split('&');
+				string[] pairs = response.Replace("ERROR&", "").Split('&');
 				Dictionary<string, string> dicNV = new Dictionary<string, string>();
-				foreach (string item in str)
+				foreach (string item in pairs)
 				{
-					string[] str2 = item.Split('=');
-					dicNV.Add(str2[0], str2[1]);
+					string[] nameValue = item.Split('=');
+					dicNV.Add(nameValue[0], nameValue[1]);
 				}
 
 				//Generate Error Message

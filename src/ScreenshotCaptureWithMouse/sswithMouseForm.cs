@@ -166,7 +166,7 @@ namespace ScreenshotCaptureWithMouse
         void onSelectedApp()
         {
             FrameThread.HwndAppSharing = currentWindowSnap.hWnd;
-            RECT r = new RECT();
+            RECT r;
             GetWindowRect(currentWindowSnap.Handle, out r);
             // A zero-width rectangle for the selected window ends the application.
             // Application.Exit returns, so the rest of this method still runs.
@@ -405,7 +405,7 @@ namespace ScreenshotCaptureWithMouse
                                         SystemInformation.VirtualScreen.Height);
                         break;
                     case UCBCommands.SharingType.window:
-                        RECT rect = new RECT();
+                        RECT rect;
                         GetWindowRect(currentWindowSnap.Handle, out rect);
                         // Negative coordinates, which a maximised window reports, leave the form's
                         // location and size unchanged. The zeroed fields are not read afterwards.
@@ -569,15 +569,15 @@ namespace ScreenshotCaptureWithMouse
             
         }
 
-        void formLoaded(object sender, EventArgs e)
+        void sswithMouseForm_Shown(object sender, EventArgs e)
         {
             // Shown fires once, so the handler is attached once. The 100 ms delay lets the window
             // appear before anything is drawn into its window DC.
-            formLoadTimer.Tick += new EventHandler(TimerEventProcessor);
+            formLoadTimer.Tick += new EventHandler(formLoadTimer_Tick);
             formLoadTimer.Interval = 100;
             formLoadTimer.Start();
         }
-        void TimerEventProcessor(object sender, EventArgs e)
+        void formLoadTimer_Tick(object sender, EventArgs e)
         {
             // Stopped first so the timer acts as a one-shot.
             formLoadTimer.Stop();
@@ -1226,7 +1226,7 @@ namespace ScreenshotCaptureWithMouse
             this.Text = "DalriNor";
             this.TopMost = true;
             this.Load += new EventHandler(this.sswithMouseForm_Load);
-            this.Shown += new EventHandler(this.formLoaded);
+            this.Shown += new EventHandler(this.sswithMouseForm_Shown);
             this.ResizeEnd += new EventHandler(this.sswithMouseForm_Resize);
             this.KeyUp += new KeyEventHandler(this.sswithMouseForm_KeyUp);
             this.Resize += new EventHandler(this.sswithMouseForm_Resize);
